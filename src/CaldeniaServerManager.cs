@@ -12,7 +12,7 @@ using Newtonsoft.Json.Linq;
 /// </summary>
 public class CaldeniaServerManager : Singleton<CaldeniaServerManager>
 {
-	Protocol httpProtocol = null;
+	Protocol httpProtocol = Protocol.HTTP;
 	UserManagementService userManagement = null;
 	LeaderboardsService leaderboard;
 	string DEFAULT_API_KEY = "YOUR_API_KEY";

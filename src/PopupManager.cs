@@ -24,7 +24,7 @@ public class PopupManager : Singleton<PopupManager>
 	public void ShowPopup(PopupConstants.PopupType type,string text = "Loading...", params KeyValuePair<string, EventDelegate.Callback>[] callBacks)
 	{
 		GameObject popupObject;
-		if(type == PopupConstants.PopupType.Loading)
+		if(type == PopupConstants.PopupType.LoadingPopup)
 		{
 			// Popups are parented under this manager, so they share its panel and lifetime.
 			popupObject = NGUITools.AddChild(gameObject, _loadingPopupPrefab);

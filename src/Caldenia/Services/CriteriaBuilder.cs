@@ -12,6 +12,7 @@ namespace Caldenia.Services {
         }
 
         public CriteriaBuilder Build(string query) {
+            foreach (var pair in Newtonsoft.Json.Linq.JObject.Parse(query)) Add(pair.Key, pair.Value);
             return this;
         }
 

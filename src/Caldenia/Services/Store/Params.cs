@@ -31,7 +31,7 @@ namespace Caldenia.Services.Store {
 
         public const string SIGNED_DATA = "signed_data";
 
-        public const string SIGNATURE = "signed_data";
+        public const string SIGNATURE = "signature";
         
 
         public Params()

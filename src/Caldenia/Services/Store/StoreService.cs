@@ -48,7 +48,7 @@ namespace Caldenia.Services.store {
                 .Build(8002);
             request.Add(Params.SIGNED_DATA, signedData);
             request.Add(Params.ITEM_ID, itemID);
-            request.Add(Params.SIGNED_DATA, signature);
+            request.Add(Params.SIGNATURE, signature);
 
             AuthorizeAndSend<StoreServiceResponse>(request, callback);
         }

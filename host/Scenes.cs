@@ -1,0 +1,38 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// The scenes the host builds, by build index, as the engine's build settings list them.
+/// </summary>
+public static class Scenes
+{
+	// Scene 1 (an innings) and scene 2 (a multiplayer match) join here.
+	static readonly Dictionary<int, System.Action> builders = new Dictionary<int, System.Action>
+	{
+		{ 0, MenuScene.Build },
+	};
+
+	// Names that --scene takes besides an index; the service check scenes join here.
+	static readonly Dictionary<string, int> names = new Dictionary<string, int>();
+
+	public static void Register()
+	{
+		foreach (KeyValuePair<int, System.Action> scene in builders)
+		{
+			EngineHost.RegisterScene(scene.Key, scene.Value);
+		}
+	}
+
+	/// <summary>
+	/// The index of a scene given by index or name, or -1 when there is none.
+	/// </summary>
+	public static int Index(string scene)
+	{
+		int index;
+		if (int.TryParse(scene, out index) ? builders.ContainsKey(index) : names.TryGetValue(scene, out index))
+		{
+			return index;
+		}
+		return -1;
+	}
+}

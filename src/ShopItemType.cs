@@ -1,0 +1,8 @@
+/// <summary>
+/// What a shop item sells.
+/// </summary>
+public enum ShopItemType
+{
+	PlayerSkin,
+	Stadium
+}
