@@ -10,10 +10,12 @@ public static class Scenes
 	static readonly Dictionary<int, System.Action> builders = new Dictionary<int, System.Action>
 	{
 		{ 0, MenuScene.Build },
+		{ 3, CheckScenes.Storage },
+		{ 4, CheckScenes.Leaderboard },
 	};
 
 	// Names that --scene takes besides an index; the service check scenes join here.
-	static readonly Dictionary<string, int> names = new Dictionary<string, int>();
+	static readonly Dictionary<string, int> names = new Dictionary<string, int> { { "StorageTest", 3 }, { "LeaderboardTest", 4 } };
 
 	public static void Register()
 	{

@@ -120,6 +120,8 @@ public class LoginUIHandler : MonoBehaviour
             // game-state requests read them back from PlayerPrefs.
             PlayerPrefs.SetString("UsernameKey", mInput.value);
             PlayerPrefs.SetString("UserPasswordKey", password);
+            // Marks the password as kept, so AutoLogin does not replace it with one made from the name.
+            PlayerPrefs.SetString("IsNewPasswordKey", "true");
             Singleton<CaldeniaServerManager>.Instance.LoginUser(mInput.value, password, LoginCallBack);
         }
         else

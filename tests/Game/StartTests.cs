@@ -48,7 +48,7 @@ namespace Tests.Game {
             Start(offline: true);
             Until(() => Text("PlayerName") == "Default");
             Assert.Equal("0", Text("PlayerScore"));
-            Assert.Null(Text("Message"));
+            Assert.DoesNotContain(Commands.Active<Popup>(), p => p.name == "LoadingPopup");
             Assert.Empty(EngineHost.Errors);
         }
 
