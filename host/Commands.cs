@@ -63,6 +63,12 @@ public static class Commands
 				return true;
 			}
 		}
+		// Else a GUI button of that text, which the engine reports in the next frame's OnGUI.
+		if (Active<MonoBehaviour>().Any(b => b.GetType().GetMethod("OnGUI", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null))
+		{
+			EngineHost.PressGUIButton(name);
+			return true;
+		}
 		return false;
 	}
 
@@ -102,7 +108,7 @@ public static class Commands
 		{
 			string text = Text(go);
 			sb.Append(indent).Append('[').Append(text.Length > 0 ? text : go.name).Append(']')
-			  .Append(button.isEnabled ? string.Empty : " (disabled)")
+			  .Append(button.isEnabled ? string.Empty : " (disabled)").Append(button.defaultColor == button.disabledColor ? " (greyed)" : string.Empty)
 			  .AppendLine(string.IsNullOrEmpty(button.normalSprite) ? string.Empty : " " + button.normalSprite);
 			return;
 		}

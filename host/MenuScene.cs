@@ -30,7 +30,8 @@ public static class MenuScene
 		new GameObject("AdmobAdListener", typeof(AdmobAdListener));
 		new GameObject("VungleAdListener", typeof(VungleAdListener));
 		var unityAds = Root<UnityAdsAgent>("UnityAdsAgent");
-		Set(unityAds, "company", UnityAdCompany.CALDENIA_ANDROID);
+		// With its test view on, its GUI buttons ("Show Ad", "Reward Ad") take the host's click.
+		Set(unityAds, "company", UnityAdCompany.CALDENIA_ANDROID, "testView", true);
 		unityAds.gameObject.SetActive(true);
 		var billing = Root<SmartIAPListener>("SmartIAPListener");
 		billing._company = InAPPCompany.Supercricket;

@@ -10,6 +10,8 @@ public static class Scenes
 	static readonly Dictionary<int, System.Action> builders = new Dictionary<int, System.Action>
 	{
 		{ 0, MenuScene.Build },
+		{ 1, InningsScene.Build },
+		{ 2, MatchScene.Build },
 		{ 3, CheckScenes.Storage },
 		{ 4, CheckScenes.Leaderboard },
 	};

@@ -207,7 +207,7 @@ namespace Caldenia.BAAS.Test
 			                       {
 			                           const bool expected = true;
 			                           Debug.Log("UpsertDocument callback => " + JsonConvert.SerializeObject(response));
-			                           Assert(response.IsSuccess == expected, "InsertDocument failed.");
+			                           Assert(response.IsSuccess == expected, "UpsertDocument failed.");
 			                       });
 
 		}
