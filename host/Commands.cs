@@ -44,7 +44,7 @@ public static class Commands
 
 	/// <summary>
 	/// Presses the topmost enabled button labelled or named name, or calls the game's public method
-	/// of that name on an active behaviour, as a button's onClick would.
+	/// of that name on an active behaviour, as a button's onClick would, or else a GUI button.
 	/// </summary>
 	public static bool Click(string name)
 	{

@@ -40,7 +40,7 @@ public class PhotonChatManager : Singleton<PhotonChatManager>, IChatClientListen
 	public void Connect()
 	{
 		// Not raised as a change: the menu hides its "Trying to reconnect" popup on every change.
-		CurrentChatStatus = ChatStatus.Connecting;
+		_currentChatStatus = ChatStatus.Connecting;
 		_chatClient = new ChatClient(this);
 		_chatClient.Connect(GameConfig.PHOTON_CHAT_APPID, GameConfig.GAME_VERSION, GameState.Instance.Player.Name);
 	}

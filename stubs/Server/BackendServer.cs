@@ -22,7 +22,7 @@ namespace Backend {
         static readonly object gate = new object();
         static bool started;
 
-        // Starts the four services once; later calls do nothing.
+        // Starts the four services and the Photon relay once; later calls do nothing.
         public static void Start() {
             lock (gate) {
                 if (started) {

@@ -18,11 +18,12 @@ namespace Tests.Innings {
             return GameDataHandler.Instance.MetaData.BallList[index];
         }
 
-        // A new player signs up and starts an innings from the main menu.
-        static string QuickPlay() {
+        // A new player signs up, gets what setUp gives, and starts an innings from the main menu.
+        static string QuickPlay(Action setUp = null) {
             Start();
             string name = "p" + Guid.NewGuid().ToString("N").Substring(0, 12);
             SignUp(name);
+            setUp?.Invoke();
             Click("QuickPlay");
             Assert.Equal(GameConfig.PLAYER_MAX_ENERGY - 1, PlayerPrefs.GetInt("PlayerEnergyKey"));
             return name;
@@ -92,7 +93,7 @@ namespace Tests.Innings {
         }
 
         [Fact]
-        public void SwingsScoreOnlyInsideTheirWindowsAndEveryBallInItsWindowMissesTheWicket() {
+        public void WindowEdgesDecideTheRunsAndEveryBallCanBePlayedUntilItsWindowCloses() {
             QuickPlay();
             Until(() => Commands.Click("Play"));
             const float e = 0.005f;
@@ -132,12 +133,11 @@ namespace Tests.Innings {
 
         [Fact]
         public void EndPanelAddsStadiumAndCharacterBonusesAndAWatchedAdDoublesTheReward() {
-            Start();
-            SignUp("p" + Guid.NewGuid().ToString("N").Substring(0, 12));
-            GameState.Instance.Player.Skins.Add("Saeen");
-            GameState.Instance.CurrentStadium = "City Stadium";
-            PlayerPrefs.SetInt("BattingTutorialComplete", 1);
-            Click("QuickPlay");
+            QuickPlay(() => {
+                GameState.Instance.Player.Skins.Add("Saeen");
+                GameState.Instance.CurrentStadium = "City Stadium";
+                PlayerPrefs.SetInt("BattingTutorialComplete", 1);
+            });
             for (int i = 0; i < 7; i++) {
                 Bowl(0);
                 if (i < 2) {

@@ -43,17 +43,20 @@ namespace Tests.Shop {
             Assert.Equal(("500", "Calm at the crease, wild with the bat.", "UnlockButton"), (Text("ItemPrice"), Text("ItemDescription"), SelectUnlock()));
             Click("SelectUnlock");
             Assert.Equal(("2100", "SelectButton"), (Text("PlayerScore"), SelectUnlock()));
+            // Each save is sent at once and may overtake an earlier one, so a tap waits for the last.
+            Until(() => ServerState().SelectToken("Player.Skins").Count() == 2);
             Click("SelectUnlock");
             Assert.Equal("Saeen", PlayerPrefs.GetString("AudioLanguage"));
-            Until(() => ServerState().SelectToken("Player.Skins").Count() == 2 && (string)ServerState()["CurrentSkin"] == "Saeen");
+            Until(() => (string)ServerState()["CurrentSkin"] == "Saeen");
 
             Click("Stadiums");
             Click("Next");
             Assert.Equal("City Stadium", Text("ItemName"));
             Click("SelectUnlock");
-            Click("SelectUnlock");
             Assert.Equal("100", Text("PlayerScore"));
-            Until(() => (string)ServerState()["CurrentStadium"] == "City Stadium" && (int)ServerState().SelectToken("Player.TotalScore") == 100);
+            Until(() => (int)ServerState().SelectToken("Player.TotalScore") == 100);
+            Click("SelectUnlock");
+            Until(() => (string)ServerState()["CurrentStadium"] == "City Stadium");
 
             Click("Players");
             Click("SelectUnlock");  // Ustad speaks the default language
@@ -61,7 +64,7 @@ namespace Tests.Shop {
             Click("Back");
             Assert.Equal("100", Text("PlayerScore"));
             Assert.Contains("Stadium: picture City Stadium", Commands.Screen());
-            Assert.Contains("PlayerImage: picture UstadImage", Commands.Screen());
+            Assert.Contains("PlayerImage: picture Ustad", Commands.Screen());  // its picture or head shake
             Assert.Empty(EngineHost.Errors);
         }
 
@@ -89,7 +92,7 @@ namespace Tests.Shop {
             Until(() => Text("ItemName") == "Asia Cup of Runs");
             EngineHost.PressKey(KeyCode.Escape);
             EngineHost.Step();
-            Assert.Equal("50", Text("PlayerScore"));
+            Assert.Equal(("50", null), (Text("PlayerScore"), Text("Message")));  // and no exit prompt
             Assert.Single(Commands.Active<MainMenuUIHandler>());
             Assert.Empty(EngineHost.Errors);
         }
