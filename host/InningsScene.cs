@@ -11,7 +11,7 @@ using static Widgets;
 public static class InningsScene
 {
 	// The pitch runs down y. The ball is released at y 30 and pitches at its type's point (see
-	// Path), then enters the batsman's trigger (y -1..1) at y 1.25 and the wicket's (y -4..-2) at
+	// BallPath), then enters the batsman's trigger (y -1..1) at y 1.25 and the wicket's (y -4..-2) at
 	// y -1.75, and ends at y -4.5, clear of both. The pitching points make every BallList ball
 	// reach the batsman at least 0.05 s after its widest window (two, or slog four) closes, so a
 	// swing inside it has set the ball's flag.

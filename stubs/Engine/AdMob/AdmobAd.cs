@@ -69,16 +69,8 @@ public static class AdmobAdAgent
 		EngineHost.ClearEventsOnReset(typeof(AdmobAdAgent));
 	}
 
-	// Keeps the first listener object across scenes and destroys any later one.
 	public static void RetainGameObject(ref bool instanceFound, GameObject go)
 	{
-		if (retained != null && retained != go)
-		{
-			UnityEngine.Object.Destroy(go);
-			return;
-		}
-		instanceFound = true;
-		retained = go;
-		UnityEngine.Object.DontDestroyOnLoad(go);
+		EngineHost.RetainFirst(ref retained, ref instanceFound, go);
 	}
 }

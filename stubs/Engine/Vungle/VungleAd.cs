@@ -86,16 +86,8 @@ public static class VungleAdAgent
 		EngineHost.ClearEventsOnReset(typeof(VungleAdAgent));
 	}
 
-	// Keeps the first listener object across scenes and destroys any later one.
 	public static void RetainGameObject(ref bool instanceFound, GameObject go)
 	{
-		if (retained != null && retained != go)
-		{
-			UnityEngine.Object.Destroy(go);
-			return;
-		}
-		instanceFound = true;
-		retained = go;
-		UnityEngine.Object.DontDestroyOnLoad(go);
+		EngineHost.RetainFirst(ref retained, ref instanceFound, go);
 	}
 }
