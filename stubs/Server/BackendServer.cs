@@ -70,6 +70,8 @@ namespace Backend {
             }
             var bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
             context.Response.ContentType = "application/json";
+            // One request a connection, so the client never reuses a connection that the listener has closed.
+            context.Response.KeepAlive = false;
             context.Response.OutputStream.Write(bytes, 0, bytes.Length);
             context.Response.Close();
         }
