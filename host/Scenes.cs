@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public static class Scenes
 {
-	// Scene 1 (an innings) and scene 2 (a multiplayer match) join here.
+	// 0 the main menu, 1 an innings, 2 a multiplayer match, then the service check scenes.
 	static readonly Dictionary<int, System.Action> builders = new Dictionary<int, System.Action>
 	{
 		{ 0, MenuScene.Build },
@@ -16,7 +16,7 @@ public static class Scenes
 		{ 4, CheckScenes.Leaderboard },
 	};
 
-	// Names that --scene takes besides an index; the service check scenes join here.
+	// Names that --scene takes besides an index.
 	static readonly Dictionary<string, int> names = new Dictionary<string, int> { { "StorageTest", 3 }, { "LeaderboardTest", 4 } };
 
 	public static void Register()

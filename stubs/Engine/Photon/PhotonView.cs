@@ -121,8 +121,6 @@ public class Room
 		this.masterClientId = masterClientId;
 	}
 
-	public int playerCount { get { return players.Count; } }
-
 	public void SetCustomProperties(Hashtable propertiesToSet)
 	{
 		customProperties.Merge(propertiesToSet);

@@ -33,8 +33,6 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return this; } }
 
-		public bool activeSelf { get { return activeSelfField; } }
-
 		public bool activeInHierarchy
 		{
 			get { return activeSelfField && !destroyed && (transform.parent == null ? !asset : transform.parent.gameObject.activeInHierarchy); }
@@ -126,8 +124,6 @@ namespace UnityEngine
 
 		public Transform root { get { return parentField == null ? this : parentField.root; } }
 
-		public int childCount { get { return children.Count; } }
-
 		public void SetParent(Transform newParent)
 		{
 			SetParent(newParent, true);
@@ -144,11 +140,6 @@ namespace UnityEngine
 				position = world;
 			}
 			EngineHost.Refresh(gameObject);
-		}
-
-		public Transform GetChild(int index)
-		{
-			return children[index];
 		}
 
 		// Finds a child by name, or a descendant by a path such as "Panel/Label".
