@@ -88,7 +88,9 @@ namespace Backend {
                     docs.RemoveAll(d => KeyValue(d, request));
                     return new JObject();
                 case 18:
-                    return new JObject { ["documents_count"] = (request["query"] == null ? docs : Query(docs, request)).Count() };
+                    return new JObject { ["documents_count"] = docs.Count };
+                case 19:
+                    return new JObject { ["documents_count"] = Query(docs, request).Count() };
                 case 20:
                     return MapReduce(docs, (string)request["map_fn"], (string)request["reduce_fn"]);
                 default:

@@ -124,7 +124,7 @@ namespace Caldenia.Services {
 
         public void DocumentsCount(string database, string collection, Query query, Action<DocumentsCountResponse> callback) {
              var request = new StorageRequestBuilder()
-                                        .Build(18, database, collection, query);
+                                        .Build(19, database, collection, query);
             AuthorizeAndSend<DocumentsCountResponse>(request, callback);
         }
 

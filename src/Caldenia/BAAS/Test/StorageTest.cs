@@ -17,9 +17,10 @@ namespace Caldenia.BAAS.Test
 		private static string DEFAULT_API_SECRET = "YOUR_API_SECRET";
 		/// <summary>
 		/// Application.dataPath points inside the project in the editor, so these paths resolve
-		/// only when the Scripts/Test/Resources folder exists at that spot on disk.
+		/// only when the Scripts/Test/Resources folder exists at that spot on disk. It is read when a
+		/// test runs, since the engine refuses it while the scene is loading.
 		/// </summary>
-		private static string RESOURCES_PREFIX = Application.dataPath + "/Scripts/Test/Resources/";
+		private static string RESOURCES_PREFIX { get { return Application.dataPath + "/Scripts/Test/Resources/"; } }
 
 		/// <summary>
 		/// Static, so every StorageTest instance in the scene shares one protocol and one Storage
