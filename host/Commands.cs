@@ -77,7 +77,7 @@ public static class Commands
 	/// </summary>
 	public static bool Type(string text)
 	{
-		UIInput input = Active<UIInput>().LastOrDefault();
+		UIInput input = Active<UIInput>().LastOrDefault(i => i.enabled);
 		if (input == null)
 		{
 			return false;

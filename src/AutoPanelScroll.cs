@@ -34,6 +34,7 @@ public class AutoPanelScroll : MonoBehaviour {
 	{
 		if (_reset) 
 		{
+			_scrollBar.value = 0f;
 			_active = false;
 			_reset = false;
 		}

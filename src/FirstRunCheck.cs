@@ -53,6 +53,11 @@ public class FirstRunCheck : MonoBehaviour {
 					
 					TextAsset asset = Resources.Load("Metadata") as TextAsset;
 					GameDataHandler.Instance.LoadMetaData(asset.ToString());
+					// The first run's audio settings; the run key stays 0, so the player signs up
+					// once online.
+					PlayerPrefs.SetString("AudioLanguage", "Urdu");
+					PlayerPrefs.SetFloat("MusicVolume", 1f);
+					PlayerPrefs.SetFloat("SfxVolume", 1f);
 					GameDataHandler.Instance.GetDefaultGameState(false, GoodToGo);
 				}
 			}

@@ -57,17 +57,19 @@ public class LeaderboardsUIHandler : MonoBehaviour
 
 		private void OnGetTopNUsersStatsRuns(Caldenia.Services.Leaderboards.RankingsResponse response)
 		{
-				// On failure the loading label stays on and the table stays empty.
-				if(response.IsSuccess){
+				// On failure the loading label stays on and the table stays empty. A reply that comes
+				// after the player has switched to the other tab is dropped.
+				if(response.IsSuccess && MostRunsTab.normalSprite == "LeftTabPressed"){
 					NGUITools.SetActive(LoadingLabel.gameObject, false);
+					PrePopulation();
 					PopulateMostRunsLeaderboard(response.Rankings);
 				}
 		}
 
 		private void PopulateMostRunsLeaderboard(List<Caldenia.Services.Leaderboards.Ranking> userList)
 		{
-				// Rows are appended; callers clear the old rows with PrePopulation first so the
-				// two tabs do not mix.
+				// Rows are appended; callers clear the old rows with PrePopulation first, so the
+				// two tabs and two replies of one tab do not mix.
 				foreach (var user in userList) {
 						GameObject item = NGUITools.AddChild(ItemsGrid.gameObject, LeaderboardItemPrefab);
 						item.GetComponent<LeaderboardItem>().SetItemData(user.Rank.ToString(), user.Username, user.StatsTopValue.ToString());
@@ -89,8 +91,9 @@ public class LeaderboardsUIHandler : MonoBehaviour
 
 		private void OnGetTopNUsersStatsWins(Caldenia.Services.Leaderboards.RankingsResponse response)
 		{
-				if(response.IsSuccess){
+				if(response.IsSuccess && MostWinsTab.normalSprite == "RightTabPressed"){
 					NGUITools.SetActive(LoadingLabel.gameObject, false);
+					PrePopulation();
 					PopulateMostWinsLeaderboard(response.Rankings);
 				}
 		}
@@ -115,12 +118,12 @@ public class LeaderboardsUIHandler : MonoBehaviour
 				foreach (GameObject obj in childObjects) {
 						DestroyImmediate(obj);
 				}
+				LeaderboardEntries.Clear();
 		}
 
 		public void LoadMostRuns()
 		{
-				// Old rows must be destroyed before the new request, or both lists would share the
-				// grid.
+				// Old rows go before the new request, so the grid stays empty while it loads.
 				PrePopulation();
 				LoadSinglePlayerLeaderboard();
 		}

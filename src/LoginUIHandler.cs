@@ -42,11 +42,10 @@ public class LoginUIHandler : MonoBehaviour
         // Holds the name to one line.
         mInput.label.maxLineCount = 1;
 
-        // Fetches only the top entry to show the current best scorer; Rankings[0] assumes a
-        // successful reply holds at least one entry.
+        // Fetches only the top entry to show the current best scorer, when there is one.
         Singleton<CaldeniaServerManager>.Instance.GetTopNUsersStats("HighScore", 0, 1, 
                                                                 (Caldenia.Services.Leaderboards.RankingsResponse response) => {
-				if(response.IsSuccess){
+				if(response.IsSuccess && response.Rankings.Count > 0){
 					PlayerNameLabel.text = response.Rankings[0].Username;
 					PlayerScoreLabel.text = response.Rankings[0].StatsTopValue.ToString();
 					NGUITools.SetActive(HighestScorePanel, true);
@@ -64,8 +63,7 @@ public class LoginUIHandler : MonoBehaviour
         }
 
         Singleton<AnalyticsManager>.Instance.LogEvent("LoginSubmit");
-        // Button and input stay off from here on; the failure paths further down never turn them
-        // back on.
+        // Button and input stay off until a step below fails.
         loginButton.isEnabled = false;
         mInput.enabled = false;
 
@@ -127,6 +125,9 @@ public class LoginUIHandler : MonoBehaviour
         else
         {
             GameLogs.Log(callback.ErrorMessage,LogType.Normal); 
+            errorLabel.text = callback.ErrorMessage;
+            loginButton.isEnabled = true;
+            mInput.enabled = true;
         }
     }
 
@@ -145,6 +146,9 @@ public class LoginUIHandler : MonoBehaviour
         else
         {
             GameLogs.Log("Error while authenticating user : " + response.ErrorMessage,LogType.Normal);
+            errorLabel.text = response.ErrorMessage;
+            loginButton.isEnabled = true;
+            mInput.enabled = true;
         }
     }
 
@@ -160,6 +164,9 @@ public class LoginUIHandler : MonoBehaviour
         else
         {
             GameLogs.Log("Error while retrieving metadata : " + response.ErrorMessage,LogType.Normal);
+            errorLabel.text = response.ErrorMessage;
+            loginButton.isEnabled = true;
+            mInput.enabled = true;
         }
     }
 
@@ -182,6 +189,9 @@ public class LoginUIHandler : MonoBehaviour
         else
         {
             GameLogs.Log("Error while retrieving gamestate : " + response.ErrorMessage,LogType.Normal);
+            errorLabel.text = response.ErrorMessage;
+            loginButton.isEnabled = true;
+            mInput.enabled = true;
         }
     }
 

@@ -153,7 +153,7 @@ public class MainMenuUIHandler : MonoBehaviour
 
 		GameState.Instance._valueChangedEvent -= RefreshScore;
 		
-		// Chat, network and energy handlers are removed only during a level load. These singletons
+		// Chat and network handlers are removed only during a level load. These singletons
 		// outlive the scene, and leaving them attached would call into a destroyed menu.
 		if(Application.isLoadingLevel)
 		{
@@ -164,9 +164,7 @@ public class MainMenuUIHandler : MonoBehaviour
 
 			GameState.Instance.OnEnergyChanged -=  PlayerEnergyChanged;
 		}
-		// StopCoroutine with a freshly created enumerator does not match the instance started in
-		// OnEnable.
-		StopCoroutine(UpdateEnergyBar());
+		StopCoroutine("UpdateEnergyBar");
 	}
 	
 	void InternetStatusChangeEvent(PhotonNetworkController.InternetStatus internetStatus) {
@@ -246,9 +244,9 @@ public class MainMenuUIHandler : MonoBehaviour
 				System.TimeSpan t = Singleton<GameDataHandler>.Instance.LastEnergyLossTime.Add(Singleton<GameDataHandler>.Instance.RemainingTime) - DateTime.UtcNow;
 				energyTimer.text = t.Minutes.ToString("00")+":"+t.Seconds.ToString("00");
 
-				// Only minutes and seconds are compared. If the tick misses the exact zero second,
-				// t goes negative and the refill does not fire on that tick.
-				if(t.Minutes == 0 && t.Seconds == 0)
+				// Fires on the tick that shows 00:00, or on the first tick after it when that one
+				// was missed.
+				if(t.TotalSeconds < 1)
 				{
 					// The prefix increment raises energy before it is stored with the new
 					// timestamp. The next refill interval is then a fixed 6 minutes.
@@ -558,7 +556,7 @@ public class MainMenuUIHandler : MonoBehaviour
 		// the bar and timestamp for the stored value.
 		GameState.Instance.PlayerEnergy = PlayerPrefs.GetInt("PlayerEnergyKey", 0);
 
-		StartCoroutine(UpdateEnergyBar());
+		StartCoroutine("UpdateEnergyBar");
 		RefreshStadiumAndPlayer();
 		RefreshScore ();
 	}
@@ -566,8 +564,9 @@ public class MainMenuUIHandler : MonoBehaviour
 	void OnDisable () {
 		_vungleAdListener.AdSeenEvent -= VungleAdSeen;
 		_admobAdListener.AdSeenEvent -= AdSeen;
+		GameState.Instance.OnEnergyChanged -=  PlayerEnergyChanged;
 
-		StopCoroutine(UpdateEnergyBar());
+		StopCoroutine("UpdateEnergyBar");
 	}
 
 	bool energyAd;

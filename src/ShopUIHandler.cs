@@ -300,7 +300,7 @@ public class ShopUIHandler : MonoBehaviour {
 		else
 		{
 			Singleton<AnalyticsManager>.Instance.LogEvent("ShopUnlock");
-			if (GameState.Instance.Player.TotalScore > currentItem.ItemPrice)
+			if (GameState.Instance.Player.TotalScore >= currentItem.ItemPrice)
 			{
 				if (currentItem.ItemType == ShopItemType.PlayerSkin)
 				{

@@ -593,11 +593,12 @@ public class SinglePlayerGameController : Photon.MonoBehaviour
 	
 	void AdSeen() 
 	{
-		// The interstitial can leave the pause screen open through OnApplicationPause, so it is
-		// closed before play starts.
+		// The interstitial can leave the pause screen open and time stopped through
+		// OnApplicationPause, so both are undone before play starts.
 		if(NGUITools.GetActive(_pauseScreen))
 		{
 			NGUITools.SetActive(_pauseScreen, false);
+			Time.timeScale = 1;
 		}
 		StartGame();
 	}

@@ -33,6 +33,11 @@ namespace Tests.Game {
             Assert.Equal("you must enter username first.", Text("Error"));
 
             string name = NewName();
+            bool taken = false;
+            Singleton<CaldeniaServerManager>.Instance.RegisterNewUser(name + "x", "pw", "", r => taken = r.IsSuccess);
+            Until(() => taken);
+            Type(name + "x");
+            Until(() => Text("Error") == "The user name is taken.");
             SignUp(name);
             Assert.Equal("0", Text("PlayerScore"));
             Assert.Equal(1f, Energy());
@@ -48,6 +53,7 @@ namespace Tests.Game {
             Start(offline: true);
             Until(() => Text("PlayerName") == "Default");
             Assert.Equal("0", Text("PlayerScore"));
+            Assert.Equal(new[] { 1f, 1f }, new[] { MasterAudio.BusVolumes["Music"], MasterAudio.BusVolumes["Sfx"] });
             Assert.DoesNotContain(Commands.Active<Popup>(), p => p.name == "LoadingPopup");
             Assert.Empty(EngineHost.Errors);
         }
@@ -81,8 +87,10 @@ namespace Tests.Game {
                 PlayerPrefs.SetString("TimeStampKey", DateTime.UtcNow.AddSeconds(5 - GameConfig.ENERGY_RECOVER_DELAY * 60).Ticks.ToString());
             });
             SignUp(NewName());
-            Until(() => Text("EnergyTimer").StartsWith("00:0"));
+            Until(() => Text("EnergyTimer") == "00:01");
             Assert.Equal(0.7f, Energy());
+            // The game is away past the refill time, so no tick shows 00:00.
+            System.Threading.Thread.Sleep(3000);
             Until(() => Energy() == 0.8f);
             Until(() => Text("EnergyTimer").StartsWith("05:5"));
             Assert.Equal(8, PlayerPrefs.GetInt("PlayerEnergyKey"));

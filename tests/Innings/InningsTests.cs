@@ -45,6 +45,7 @@ namespace Tests.Innings {
         static void Swing(string button, int index, float fromSweet) {
             float at = release + Ball(index).SweetSpot + fromSweet;
             while (Time.time + EngineHost.FixedStep < at) {
+                Assert.True(Time.timeScale > 0, "time stands still");
                 EngineHost.Step();
             }
             Assert.True(Commands.Click(button));

@@ -65,7 +65,10 @@ namespace Tests.Social {
             Assert.True(Commands.Click("Most Wins"));
             Assert.Empty(Rows());
             Assert.True(Shows("Loading..."));
+            // Runs, then Wins again, before any reply: only the last tab's rows stay, each once.
+            Assert.True(Commands.Click("Most Runs") && Commands.Click("Most Wins"));
             Until(() => !Shows("Loading..."));
+            EngineHost.RunUntil(() => false, 1);
             Assert.Equal(new[] { "1 " + b + " 900000002", "2 " + a + " 900000001" }, Rows().Take(2));
             Assert.Equal(Rows().Length, Rows().Select(r => r.Split(' ')[1]).Distinct().Count());
             Assert.Empty(EngineHost.Errors);

@@ -1,6 +1,7 @@
 // Stand-in for the AdMob ads plug-in (the plug-in is not available here).
 // An interstitial loads on the next frame (fails when offline); a shown one is presented on the next frame and
-// dismissed on the frame after, raising the agent's events that the game's AdmobAdListener handles.
+// dismissed on the frame after, raising the agent's events that the game's AdmobAdListener handles. As on a
+// device, the game goes to the background while it shows and comes back before the dismissal is reported.
 using System;
 using UnityEngine;
 
@@ -44,11 +45,13 @@ public class AdmobAd
 		Debug.Log("[ads] AdMob shows an interstitial");
 		EngineHost.Post(() =>
 		{
+			EngineHost.SendApplicationPause(true);
 			AdmobAdAgent.OnPresentScreenInterstitial?.Invoke();
 			AdmobAdAgent.OnAdShown?.Invoke();
 			EngineHost.Post(() =>
 			{
 				showing = false;
+				EngineHost.SendApplicationPause(false);
 				AdmobAdAgent.OnDismissScreenInterstitial?.Invoke();
 				AdmobAdAgent.OnAdHidden?.Invoke();
 			});
