@@ -101,6 +101,14 @@ public class LoginUIHandler : MonoBehaviour
         errorLabel.text = string.Empty;
     }
 
+    // Shows why a step failed and turns the button and input back on for another try.
+    private void AllowRetry(string error)
+    {
+        errorLabel.text = error;
+        loginButton.isEnabled = true;
+        mInput.enabled = true;
+    }
+
     private static string GenerateRandomPassword()
     {
         var bytes = new byte[16];
@@ -125,9 +133,7 @@ public class LoginUIHandler : MonoBehaviour
         else
         {
             GameLogs.Log(callback.ErrorMessage,LogType.Normal); 
-            errorLabel.text = callback.ErrorMessage;
-            loginButton.isEnabled = true;
-            mInput.enabled = true;
+            AllowRetry(callback.ErrorMessage);
         }
     }
 
@@ -146,9 +152,7 @@ public class LoginUIHandler : MonoBehaviour
         else
         {
             GameLogs.Log("Error while authenticating user : " + response.ErrorMessage,LogType.Normal);
-            errorLabel.text = response.ErrorMessage;
-            loginButton.isEnabled = true;
-            mInput.enabled = true;
+            AllowRetry(response.ErrorMessage);
         }
     }
 
@@ -164,9 +168,7 @@ public class LoginUIHandler : MonoBehaviour
         else
         {
             GameLogs.Log("Error while retrieving metadata : " + response.ErrorMessage,LogType.Normal);
-            errorLabel.text = response.ErrorMessage;
-            loginButton.isEnabled = true;
-            mInput.enabled = true;
+            AllowRetry(response.ErrorMessage);
         }
     }
 
@@ -189,9 +191,7 @@ public class LoginUIHandler : MonoBehaviour
         else
         {
             GameLogs.Log("Error while retrieving gamestate : " + response.ErrorMessage,LogType.Normal);
-            errorLabel.text = response.ErrorMessage;
-            loginButton.isEnabled = true;
-            mInput.enabled = true;
+            AllowRetry(response.ErrorMessage);
         }
     }
 
