@@ -9,7 +9,7 @@ using System;
 /// </summary>
 public class AutoLogin : MonoBehaviour {
 
-	System.Action tmpCallBack;
+	System.Action _callBack;
 	void Start () {
 	
 	}
@@ -19,7 +19,7 @@ public class AutoLogin : MonoBehaviour {
 		LoginUser ();
 		// Stored after LoginUser is called, so a login reply delivered synchronously would find no
 		// callback set.
-		tmpCallBack = callBack;
+		_callBack = callBack;
 	}
 	void LoginUser()
 	{
@@ -66,7 +66,7 @@ public class AutoLogin : MonoBehaviour {
 			Singleton<GameDataHandler>.Instance.LoadGameState(FGJson.ToJson(respone.Data));
 			// Leaderboard calls need this, since the leaderboard service is created only here.
 			Singleton<CaldeniaServerManager>.Instance.InitLeaderboardService();
-			tmpCallBack.Invoke();
+			_callBack.Invoke();
 		}
 		else
 		{

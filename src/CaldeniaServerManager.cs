@@ -16,7 +16,7 @@ public class CaldeniaServerManager : Singleton<CaldeniaServerManager>
 	UserManagementService userManagement = null;
 	LeaderboardsService leaderboard;
 	string DEFAULT_API_KEY = "YOUR_API_KEY";
-	int DEFAULT_AP_ID = 0;
+	int DEFAULT_APP_ID = 0;
 
 	protected override void Start ()
 	{
@@ -25,7 +25,7 @@ public class CaldeniaServerManager : Singleton<CaldeniaServerManager>
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		// Built in Start, so calls made before this object's Start run on a null service and
 		// throw.
-		userManagement = new UserManagementService (DEFAULT_API_KEY, DEFAULT_AP_ID, httpProtocol);
+		userManagement = new UserManagementService (DEFAULT_API_KEY, DEFAULT_APP_ID, httpProtocol);
 	}
 	
 	
@@ -68,7 +68,7 @@ public class CaldeniaServerManager : Singleton<CaldeniaServerManager>
 	{
 		// Until this runs, every leaderboard method except GetTopNUsersStats throws on a null
 		// service; that one silently does nothing instead.
-		leaderboard = new LeaderboardsService(DEFAULT_API_KEY,DEFAULT_AP_ID,httpProtocol);
+		leaderboard = new LeaderboardsService(DEFAULT_API_KEY,DEFAULT_APP_ID,httpProtocol);
 	}
 	public void SaveUserStats(Dictionary<string,double> userstats, Action<LeaderboardResponse> callback)
 	{

@@ -8,25 +8,25 @@ public class LeaderboardTest : UnityEngine.MonoBehaviour {
 
     private string DEFAULT_API_KEY = "YOUR_API_KEY";
 
-    private int DEFAULT_AP_ID = 0;
+    private int DEFAULT_APP_ID = 0;
 
     public LeaderboardTest() {
     }
 
     private void Start() {
-        Caldenia.Services.UserManagement.UserManagementService userManagementService = new Caldenia.Services.UserManagement.UserManagementService(DEFAULT_API_KEY, DEFAULT_AP_ID, httpProtocol);
+        Caldenia.Services.UserManagement.UserManagementService userManagementService = new Caldenia.Services.UserManagement.UserManagementService(DEFAULT_API_KEY, DEFAULT_APP_ID, httpProtocol);
         // A new GUID gives every run its own username and matching email, so registration never
         // reuses an earlier account.
-        string text = System.Guid.NewGuid().ToString();
-        userManagementService.RegisterUser(text, "test-password", text + "@gmail.com", delegate(Caldenia.Services.UserManagement.RegisterUserResponse response) {
+        string username = System.Guid.NewGuid().ToString();
+        userManagementService.RegisterUser(username, "test-password", username + "@gmail.com", delegate(Caldenia.Services.UserManagement.RegisterUserResponse response) {
             UnityEngine.Debug.Log("RegisterUser Response" + Caldenia.Services.FGJson.ToJson(response));
             // The tests wait for this callback but run whatever the response contains.
-            StartLeaderBoardTest(text, "test-password");
+            StartLeaderBoardTest(username, "test-password");
         });
     }
 
     private void StartLeaderBoardTest(string username, string password) {
-        leaderboard = new Caldenia.Services.Leaderboards.LeaderboardsService(DEFAULT_API_KEY, DEFAULT_AP_ID, httpProtocol);
+        leaderboard = new Caldenia.Services.Leaderboards.LeaderboardsService(DEFAULT_API_KEY, DEFAULT_APP_ID, httpProtocol);
         // All four tests start back to back without waiting on each other's callbacks, so their
         // saves and reads may interleave.
         TestSaveUserStats(username, password);

@@ -118,9 +118,9 @@ public class LoginUIHandler : MonoBehaviour
         return System.BitConverter.ToString(bytes).Replace("-", string.Empty).ToLowerInvariant();
     }
 
-    private void OnCreateUser(Caldenia.Services.UserManagement.RegisterUserResponse callback)
+    private void OnCreateUser(Caldenia.Services.UserManagement.RegisterUserResponse response)
     {
-        if (callback.IsSuccess)
+        if (response.IsSuccess)
         {			
             // Credentials are saved only after registration succeeds; the later metadata and
             // game-state requests read them back from PlayerPrefs.
@@ -132,8 +132,8 @@ public class LoginUIHandler : MonoBehaviour
         }
         else
         {
-            GameLogs.Log(callback.ErrorMessage,LogType.Normal); 
-            AllowRetry(callback.ErrorMessage);
+            GameLogs.Log(response.ErrorMessage,LogType.Normal); 
+            AllowRetry(response.ErrorMessage);
         }
     }
 

@@ -60,14 +60,14 @@ public class MP_Ball : Photon.MonoBehaviour
 
 			// Both path tweens use relative paths (third argument true), so they start from
 			// wherever the ball was just placed.
-			var tween = HOTween.To (gameObject.transform,
+			var firstMove = HOTween.To (gameObject.transform,
 				          tween1,
 				          new TweenParms ()
 					          .Prop ("position", Path1.GetComponent<Holoville.HOTween.Path.HOPath> ().MakePlugVector3Path (), true)
 						          .Ease (EaseType.Linear)
 			          );
 
-			var tween1Sec = HOTween.To (gameObject.transform,
+			var secondMove = HOTween.To (gameObject.transform,
 				                tween2,
 				                new TweenParms ()
 					                .Prop ("position", Path2.GetComponent<Holoville.HOTween.Path.HOPath> ().MakePlugVector3Path (), true)
@@ -78,8 +78,8 @@ public class MP_Ball : Photon.MonoBehaviour
 			ballSequence = new Sequence (new SequenceParms () //create a sequence
 				.OnComplete (PostThrow)
 			);
-			ballSequence.Append (tween) //add item1
-				.Append (tween1Sec); //add item2
+			ballSequence.Append (firstMove) //add item1
+				.Append (secondMove); //add item2
 
 			ballSequence.Play ();
 		}

@@ -7,7 +7,7 @@ public static class MonoExtensions {
         mono.StartCoroutine(PerformActionWithDelayRoutine(mono, delay, action, callback));
     }
 
-    private static System.Collections.IEnumerator PerformActionWithDelayRoutine(this UnityEngine.MonoBehaviour ienum, float delay, System.Action action, System.Action callback) {
+    private static System.Collections.IEnumerator PerformActionWithDelayRoutine(this UnityEngine.MonoBehaviour mono, float delay, System.Action action, System.Action callback) {
         yield return new UnityEngine.WaitForSeconds(delay);
 
         action();

@@ -99,12 +99,12 @@ public class ShopUIHandler : MonoBehaviour {
 			NGUITools.SetActive(SelectUnlockButton.gameObject, true);	
 			NGUITools.SetActive(ItemPrice.gameObject, true);	
 
-			PlayerSkin pm = GameDataHandler.Instance.MetaData.GetPlayerSkinByName(currentItem.ItemName);
-			ItemName.text = pm.Name;
-			ItemPrice.text = pm.Price.ToString();
-			ItemDescription.text = pm.Description;
+			PlayerSkin skin = GameDataHandler.Instance.MetaData.GetPlayerSkinByName(currentItem.ItemName);
+			ItemName.text = skin.Name;
+			ItemPrice.text = skin.Price.ToString();
+			ItemDescription.text = skin.Description;
 
-			if (GameState.Instance.Player.Skins.Contains(pm.Name))
+			if (GameState.Instance.Player.Skins.Contains(skin.Name))
 			{
 				SelectUnlockButton.normalSprite = "SelectButton";
 				SelectUnlockButton.pressedSprite = "SelectButtonPressed";

@@ -39,25 +39,25 @@ public class UnityAdsAgent : UnityEngine.MonoBehaviour {
     }
 
     private void Start() {
-        string text = string.Empty;
-        // Any other company value leaves text empty, so initialisation is skipped with no log.
+        string gameId = string.Empty;
+        // Any other company value leaves gameId empty, so initialisation is skipped with no log.
         switch (company) {
         case UnityAdCompany.CALDENIA_IOS:
-            text = "YOUR_UNITY_ADS_GAME_ID_1";
+            gameId = "YOUR_UNITY_ADS_GAME_ID_1";
             break;
         case UnityAdCompany.CALDENIA_ANDROID:
-            text = "YOUR_UNITY_ADS_GAME_ID_2";
+            gameId = "YOUR_UNITY_ADS_GAME_ID_2";
             break;
         case UnityAdCompany.GEO_ANDROID:
-            text = "YOUR_UNITY_ADS_GAME_ID_3";
+            gameId = "YOUR_UNITY_ADS_GAME_ID_3";
             break;
         }
-        if (!string.IsNullOrEmpty(text)) {
+        if (!string.IsNullOrEmpty(gameId)) {
             if (UnityEngine.Advertisements.Advertisement.isSupported) {
                 // Precache is enabled before Initialize so that the setting is in place when the
                 // SDK starts.
                 UnityEngine.Advertisements.Advertisement.allowPrecache = true;
-                UnityEngine.Advertisements.Advertisement.Initialize(text, testMode);
+                UnityEngine.Advertisements.Advertisement.Initialize(gameId, testMode);
             }
             else {
                 GameLogs.Log("Platform not supported for Unity Ads", LogType.Normal);
