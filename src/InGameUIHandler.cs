@@ -44,7 +44,7 @@ public class InGameUIHandler : MonoBehaviour
 				{
 						// Ping is turned into a value between 0 and 1 with one decimal: a ping of
 						// 150 ms gives round(10)/10 = 1, and 300 ms gives 0.5.
-						LatencySlider.value = Mathf.Round(1500f / PhotonNetwork.GetPing())/10f;
+						LatencySlider.value = Mathf.Round(GameConfig.BEST_PING / PhotonNetwork.GetPing())/10f;
 				}
 
 				public void ShowTossPanel(bool state)

@@ -222,7 +222,7 @@ public class MainMenuUIHandler : MonoBehaviour
 		// 10 is the energy cap. At full energy the refill timestamp is cleared. Below the cap a
 		// timestamp is written only if none exists, so a second loss does not restart a running
 		// refill.
-		if (GameState.Instance.PlayerEnergy >= 10) {
+		if (GameState.Instance.PlayerEnergy >= GameConfig.PLAYER_MAX_ENERGY) {
 			PlayerPrefs.DeleteKey("TimeStampKey");
 			GameLogs.Log("Deleting key: TimeStampKey", LogType.Normal);
 		}else if(!PlayerPrefs.HasKey("TimeStampKey")){
@@ -231,13 +231,13 @@ public class MainMenuUIHandler : MonoBehaviour
 		}
 
 		// Energy maps onto the slider as a fraction of 10; for example, 7 energy gives 0.7.
-		EnergyBar.value = GameState.Instance.PlayerEnergy/10f;
+		EnergyBar.value = GameState.Instance.PlayerEnergy/(float)GameConfig.PLAYER_MAX_ENERGY;
 		GameLogs.Log("Time Stamp: " + Singleton<GameDataHandler>.Instance.LastEnergyLossTime+ " Energy Now: "+GameState.Instance.PlayerEnergy, LogType.Normal);
 	}
 	
 	IEnumerator UpdateEnergyBar(){
 		while (true) {
-			if (GameState.Instance.PlayerEnergy < 10) {
+			if (GameState.Instance.PlayerEnergy < GameConfig.PLAYER_MAX_ENERGY) {
 				// Time left equals the last loss time plus the remaining time, minus now; for
 				// example, a loss at 12:00:00 with 6 min remaining, checked at 12:04:30, shows
 				// 01:30.
@@ -251,7 +251,7 @@ public class MainMenuUIHandler : MonoBehaviour
 					// The prefix increment raises energy before it is stored with the new
 					// timestamp. The next refill interval is then a fixed 6 minutes.
 					Singleton<GameDataHandler>.Instance.SetLastEnergyTime(DateTime.UtcNow, ++GameState.Instance.PlayerEnergy);
-					Singleton<GameDataHandler>.Instance.RemainingTime = TimeSpan.FromMinutes(6);
+					Singleton<GameDataHandler>.Instance.RemainingTime = TimeSpan.FromMinutes(GameConfig.ENERGY_RECOVER_DELAY);
 				}
 			} else {
 				energyTimer.text = string.Empty;
@@ -596,7 +596,7 @@ public class MainMenuUIHandler : MonoBehaviour
 		{
 			Singleton<AnalyticsManager>.Instance.LogEvent("MainScreenWatchAdForEnergy");
 			// Energy gained from an ad is capped at 10.
-			if(GameState.Instance.PlayerEnergy < 10)
+			if(GameState.Instance.PlayerEnergy < GameConfig.PLAYER_MAX_ENERGY)
 			{
 				GameState.Instance.PlayerEnergy++;
 			}

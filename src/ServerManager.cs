@@ -10,7 +10,7 @@ using System;
 public class ServerManager : Singleton<ServerManager>
 {
 	static HttpProtocol httpProtocolForStorage = new HttpProtocol("http://203.0.113.10", "8875");
-	static HttpProtocol httpProtocolForLeaderboards = new HttpProtocol("http://scores.example", "35020");
+	static HttpProtocol httpProtocolForLeaderboards = new HttpProtocol(Caldenia.Services.Leaderboards.Configuration.HTTP_HOST, Caldenia.Services.Leaderboards.Configuration.HTTP_PORT);
 	Storage storage = new Storage("YOUR_STORAGE_APP_ID","YOUR_STORAGE_API_KEY",httpProtocolForStorage);
 
 

@@ -36,7 +36,7 @@ public class SinglePlayerGameController : Photon.MonoBehaviour
 							slogFourOffset = 0.12f; 
 	
 	public Batsman 		_batsman;
-	private int 		lives = 5;
+	private int 		lives = GameConfig.PLAYER_LIVES;
 	
 	private GameMetadata _metadata;
 	public GameObject   _gamePanel, _scorePanel, _pauseScreen;
@@ -341,7 +341,7 @@ public class SinglePlayerGameController : Photon.MonoBehaviour
 			balls = 0;
 		}
 		// The innings ends on the first of zero lives or five completed overs.
-		if(lives > 0 && overs < 5)
+		if(lives > 0 && overs < GameConfig.SINGLE_PLAYER_OVERS)
 		{
 			Bowl();
 			oversLabel.text = overs + "." + balls + " overs";
@@ -623,7 +623,7 @@ public class SinglePlayerGameController : Photon.MonoBehaviour
 		{
 			Singleton<AnalyticsManager>.Instance.LogEvent("SinglePlayerWatchAdForEnergy");
 			// Energy earned from an ad is capped at 10.
-			if(GameState.Instance.PlayerEnergy < 10)
+			if(GameState.Instance.PlayerEnergy < GameConfig.PLAYER_MAX_ENERGY)
 			{
 				GameState.Instance.PlayerEnergy ++;
 			}
