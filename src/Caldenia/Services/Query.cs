@@ -19,11 +19,10 @@ namespace Caldenia.Services {
         }
 
         public string QueryValue() {
-            var value = FGJson.ToJson(new Dictionary<string,object>{
+            return FGJson.ToJson(new Dictionary<string,object>{
                 {"query", this.Criteria.Value()},
                 {"projection", this.Projection}
             });
-            return value;
         }
     }
 }
